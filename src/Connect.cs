@@ -169,6 +169,35 @@ namespace WelreRel.OpManager.Map.VisioAddin
         }
 
         /// <summary>
+        /// Add a menu item to the custom menu and hook its Click event.
+        /// </summary>
+        /// <param name="popup">The custom menu to which the menu item will be added.</param>
+        /// <param name="caption">The caption of the menu item.</param>
+        public void AddOpManagerMenuItem(CommandBarPopup popup, string caption)
+        {
+            // make sure we have a menu object
+            if (popup != null)
+            {
+                try
+                {
+                    // Add the menu item to the custom menu.
+                    menuItem = (CommandBarButton)popup.Controls.Add(MsoControlType.msoControlButton, 1, "", 1, true);
+                    // Set the caption of our new menu item.
+                    menuItem.Caption = caption;
+                    // Call MenuItem_Click when the menu item is clicked.
+                    menuItem.Click += new _CommandBarButtonEvents_ClickEventHandler(MenuItem_Click);
+                }
+                catch (Exception e)
+                {
+                    //Any exception just logged and continue
+                    opmXMLToVisio.LogMessageToFile(e.Message);
+                    //Rethrow exception
+                    throw;
+                }
+            }
+        }
+
+        /// <summary>
         /// This is the Click event handler for our custom menu item.
         /// </summary>
         /// <param name="control">The custom menu item that the user clicked.</param>

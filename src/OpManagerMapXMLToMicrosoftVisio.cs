@@ -319,7 +319,7 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                         {
                                             string bg = r.Value;
                                             byte[] image = Convert.FromBase64String(bg);
-                                            string imagePath = APP_INSTALL_DIRECTORY + "\\bg.png";
+                                            string imagePath = APP_INSTALL_DIRECTORY + Path.DirectorySeparatorChar + "bg.png";
                                             try
                                             {
                                                 FileStream fs = new FileStream(imagePath, FileMode.Create, FileAccess.ReadWrite);
@@ -331,7 +331,7 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                             {
                                                 Console.WriteLine(e.StackTrace);
                                             }
-                                            string retImagePath = SetBackgroundImage("\\bg.png", currentPage, currentDocument);
+                                            string retImagePath = SetBackgroundImage(Path.DirectorySeparatorChar + "bg.png", currentPage, currentDocument);
                                             Image iz = Image.FromFile(retImagePath);
                                             height = iz.Height;
                                             width = iz.Width;

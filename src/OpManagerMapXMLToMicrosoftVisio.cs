@@ -261,6 +261,7 @@ namespace WelreRel.OpManager.Map.VisioAddin
             double height = 1000, width = 1000;
             SetPageSize(currentPage, height / 96, width / 96);
             bool processingHeader = false;
+            using (r)
             while (r.Read())
             {
                 // do we have elements?
@@ -335,6 +336,7 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                             Image iz = Image.FromFile(retImagePath);
                                             height = iz.Height;
                                             width = iz.Width;
+                                            iz.Dispose();
                                             SetPageSize(currentPage, height / 96, width / 96);
                                         } else
                                         if (r.Name.Equals("image"))
@@ -346,6 +348,7 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                                 Image iz = Image.FromFile(retImagePath);
                                                 height = iz.Height;
                                                 width = iz.Width;
+                                                iz.Dispose();
                                                 SetPageSize(currentPage, height / 96, width / 96);
                                             }
                                         }

@@ -214,10 +214,10 @@ namespace WelreRel.OpManager.Map.VisioAddin
         /// <param name="visPg">Visio Page</param>
         private void SetPageLayoutSettings(Microsoft.Office.Interop.Visio.Page visPg)
         {
-            Microsoft.Office.Interop.Visio.Cell fitCell = visPg.PageSheet.get_CellsSRC((short)Microsoft.Office.Interop.Visio.VisSectionIndices.visSectionObject,
+            Microsoft.Office.Interop.Visio.Cell placeTopToBottomCell = visPg.PageSheet.get_CellsSRC((short)Microsoft.Office.Interop.Visio.VisSectionIndices.visSectionObject,
                (short)Microsoft.Office.Interop.Visio.VisRowIndices.visRowPageLayout,
                   (short)Microsoft.Office.Interop.Visio.VisCellIndices.visPLOPlaceTopToBottom);
-            fitCell.ResultIUForce = (int)Microsoft.Office.Interop.Visio.VisPLOPlace.visPLOPlaceTopToBottom;
+            placeTopToBottomCell.ResultIUForce = (int)Microsoft.Office.Interop.Visio.VisPLOPlace.visPLOPlaceTopToBottom;
 
             Microsoft.Office.Interop.Visio.Cell placeBlockCell =
                            visPg.PageSheet.get_CellsSRC((short)Microsoft.Office.Interop.Visio.VisSectionIndices.visSectionObject,
@@ -333,10 +333,10 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                                 Console.WriteLine(e.StackTrace);
                                             }
                                             string retImagePath = SetBackgroundImage(Path.DirectorySeparatorChar + "bg.png", currentPage, currentDocument);
-                                            Image iz = Image.FromFile(retImagePath);
-                                            height = iz.Height;
-                                            width = iz.Width;
-                                            iz.Dispose();
+                                            Image backgroundImage = Image.FromFile(retImagePath);
+                                            height = backgroundImage.Height;
+                                            width = backgroundImage.Width;
+                                            backgroundImage.Dispose();
                                             SetPageSize(currentPage, height / 96, width / 96);
                                         } else
                                         if (r.Name.Equals("image"))
@@ -345,10 +345,10 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                             if (bg != null)
                                             {
                                                 string retImagePath = SetBackgroundImage(bg, currentPage, currentDocument);
-                                                Image iz = Image.FromFile(retImagePath);
-                                                height = iz.Height;
-                                                width = iz.Width;
-                                                iz.Dispose();
+                                                Image backgroundImage = Image.FromFile(retImagePath);
+                                                height = backgroundImage.Height;
+                                                width = backgroundImage.Width;
+                                                backgroundImage.Dispose();
                                                 SetPageSize(currentPage, height / 96, width / 96);
                                             }
                                         }
@@ -386,8 +386,8 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                 Double dPositionY = System.Convert.ToDouble(sPositionY);
                                 dPositionY = (height - dPositionY) / 96;
                                 int startIndexForVisioMaster = iconName.LastIndexOf("/") + 1;
-                                int endIndexFoVisioMaster = iconName.LastIndexOf(".");
-                                string visioMasterName = iconName.Substring(startIndexForVisioMaster, (endIndexFoVisioMaster - startIndexForVisioMaster));
+                                int endIndexForVisioMaster = iconName.LastIndexOf(".");
+                                string visioMasterName = iconName.Substring(startIndexForVisioMaster, (endIndexForVisioMaster - startIndexForVisioMaster));
                                 string visioStencilName = APP_INSTALL_DIRECTORY + "\\stencils\\opm.vss";
                                 VisioShape = DropMasterOnPage(currentPage, visioMasterName, visioStencilName, dPositionX, dPositionY);
                                 VisioShape.BringToFront();

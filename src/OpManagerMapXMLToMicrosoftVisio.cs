@@ -397,8 +397,8 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                            (short)Visio.VisRowTags.visTagCnnctPt
                                     );
                      
-                                VisioShape.get_CellsSRC((short)Visio.VisSectionIndices.visSectionConnectionPts, (short)0, (short)Visio.VisCellIndices.visCnnctX).FormulaU = "Width*.5";
-                                VisioShape.get_CellsSRC((short)Visio.VisSectionIndices.visSectionConnectionPts, (short)0, (short)(short)Visio.VisCellIndices.visCnnctY).FormulaU = "Height*.5";
+                                VisioShape.get_CellsSRC((short)Visio.VisSectionIndices.visSectionConnectionPts, 0, (short)Visio.VisCellIndices.visCnnctX).FormulaU = "Width*.5";
+                                VisioShape.get_CellsSRC((short)Visio.VisSectionIndices.visSectionConnectionPts, 0, (short)Visio.VisCellIndices.visCnnctY).FormulaU = "Height*.5";
                                 VisioShape.Text = displayName;
                                 VisioShape.get_CellsU("Char.Color").FormulaU = "RGB(0, 0, 255)";
                                 VisioShape.get_CellsSRC((short)Visio.VisSectionIndices.visSectionObject, (short)Visio.VisRowIndices.visRowTextXForm, (short)Visio.VisCellIndices.visXFormWidth).FormulaU = "TEXTWIDTH(TheText)";
@@ -407,7 +407,7 @@ namespace WelreRel.OpManager.Map.VisioAddin
                                 characters.set_CharProps((short)Visio.VisCellIndices.visCharacterSize, 7);
                             }
                         }
-                        if (nodeName.Equals(("MapLink")))
+                        if (nodeName.Equals("MapLink"))
                         {
                             if (!processingHeader)
                             {
